@@ -71,8 +71,14 @@ namespace Access
 	{
 		internal SqliteDataReader Reader;
 		public bool EOF;
-		public List<Field> Fields => Enumerable.Range(0, Reader.FieldCount).Select(i => new Field { Name = Reader.GetName(i), Value = EOF ? null : Reader.GetValue(i) }).ToList();
-		public void MoveNext() => EOF = !Reader.Read();
+		public List<Field> Fields;
+
+		public void MoveNext()
+		{
+			EOF = !Reader.Read();
+			Fields = Enumerable.Range(0, Reader.FieldCount).Select(i => new Field { Name = Reader.GetName(i), Value = EOF ? null : Reader.GetValue(i) }).ToList();
+		}
+
 		public void Close() => Reader.Close();
 	}
 
