@@ -111,7 +111,8 @@ namespace QuickQuery
 				Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
 				System.IO.Stream resourceFile = thisExe.GetManifestResourceStream(strFile);
 
-				bitmap = new System.Drawing.Bitmap(resourceFile);
+				using ( System.Drawing.Bitmap image = new System.Drawing.Bitmap(resourceFile) )
+					bitmap = new System.Drawing.Bitmap(image);
 
 				resourceFile.Close();
 

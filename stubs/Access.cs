@@ -23,13 +23,12 @@ namespace Access
 
 		public Database CurrentDb() => new Database { Connection = pi_oConnection };
 
-		/// <summary>Access.exe DATABASE [ADD-IN]: loads the add-in; unloads it when the window closes.</summary>
+		/// <summary>Access.exe DATABASE: loads the add-in; unloads it when the window closes.</summary>
 		static void Main(string[] args)
 		{
 			Application application = new Application();
 			application.OpenCurrentDatabase(args[0]);
-			string path = args.Length > 1 ? args[1] : AppDomain.CurrentDomain.BaseDirectory + "QuickQuery.dll";
-			IDTExtensibility2 addIn = (IDTExtensibility2) Assembly.LoadFrom(path).CreateInstance("QuickQuery.Connect");	// its ProgId
+			IDTExtensibility2 addIn = (IDTExtensibility2) Assembly.LoadFrom(AppDomain.CurrentDomain.BaseDirectory + "QuickQuery.dll").CreateInstance("QuickQuery.Connect");	// its ProgId
 			Array custom = new object[0];
 			addIn.OnConnection(application, ext_ConnectMode.ext_cm_Startup, null, ref custom);
 			addIn.OnStartupComplete(ref custom);
