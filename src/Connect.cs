@@ -108,8 +108,8 @@ namespace QuickQuery
 			{
 				System.Drawing.Bitmap bitmap = null;
 				string strFile = string.Format("QuickQuery.Images.{0}.png", Filename);
-				Assembly thisExe = System.Reflection.Assembly.GetExecutingAssembly();
-				System.IO.Stream resourceFile = thisExe.GetManifestResourceStream(strFile);
+				Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
+				System.IO.Stream resourceFile = assembly.GetManifestResourceStream(strFile);
 
 				using ( System.Drawing.Bitmap image = new System.Drawing.Bitmap(resourceFile) )
 					bitmap = new System.Drawing.Bitmap(image);
